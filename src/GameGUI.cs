@@ -345,7 +345,7 @@ public class GameGUI : MonoBehaviour {
 	}
 
 	#region LABEL
-	public void createLabel(string name, string text, float x, float y, float width, float height, GUIStyle style, int fontSize, bool isVisible) {
+	public void createLabel(string name, string text, float x, float y, float width, float height, GUIStyle style, int fontSize, bool isVisible = false) {
 		// A duplicate name makes this a no-op; the existing label is kept unchanged.
 		if (labels.FindIndex (l => l.name.Equals (name)) > -1) {
 			return;
@@ -510,7 +510,7 @@ public class GameGUI : MonoBehaviour {
 	}
 	#endregion
 
-	public Progress createProgress(string name, Texture2D bgTexture, Texture2D barTexture, float bg_x, float bg_y, float bg_width, float bg_height, float bar_x, float bar_y, float bar_width, float bar_height, short value, bool visible) {
+	public Progress createProgress(string name, Texture2D bgTexture, Texture2D barTexture, float bg_x, float bg_y, float bg_width, float bg_height, float bar_x, float bar_y, float bar_width, float bar_height, short value = 100, bool visible = false) {
 		if (progresses.FindIndex (p => p.name.Equals (name)) > -1) {
 			// On a duplicate name, returns a default Progress with a null name that is not in the
 			// list.
