@@ -3,7 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -86,6 +86,8 @@ namespace UnityEngine
             foreach (Component c in components) if (c is T && !c.destroyed) return (T)c;
             return null;
         }
+
+        public T[] GetComponents<T>() where T : Component { return components.OfType<T>().Where(c => !c.destroyed).ToArray(); }
 
         public Component GetComponent(Type type)
         {
