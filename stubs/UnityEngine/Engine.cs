@@ -39,7 +39,7 @@ namespace UnityEngine
         /// <summary>Clears every object, timer, input and saved preference, as a fresh start.</summary>
         public static void Reset()
         {
-            foreach (GameObject g in objects.ToArray()) if (g.transform.parent == null) DestroyNow(g);
+            foreach (GameObject g in objects.ToArray()) if (!g.destroyed && g.transform.parent == null) DestroyNow(g);
             objects.Clear(); invokes.Clear(); coroutines.Clear(); destroys.Clear(); scenes.Clear(); prefabs.Clear();
             pendingLevel = -1; fixedTimeLeft = 0; exceptions = 0; levelLoaded = null;
             Time.Reset(); Input.Reset(); Physics.Reset(); GUI.Reset(); PlayerPrefs.DeleteAll();
@@ -210,7 +210,7 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             GameObject g = obj as GameObject;
-            if (g == null)
+            if (ReferenceEquals(g, null))
             {
                 Component c = (Component)obj;
                 if (c is Transform) { DestroyNow(c.gameObject); return; }
