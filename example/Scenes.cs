@@ -151,7 +151,7 @@ public static class Scenes
         Transform inPath = Make("LevelInPath", 0, 0, 0).transform;
         for (int i = 0; i < 4; i++)
         {
-            if (n == 2 || n == 3) Make("In" + i, 0, y, -9 + i * 2, inPath);
+            if (n == 2 || n == 3) Make("In" + i, 0, y, -9 + i * 3, inPath);
             else Make("In" + i, startX + i * 3, y, 0, inPath);
         }
 
@@ -178,16 +178,16 @@ public static class Scenes
                 turret.GetComponent<WSP_HRezBeamTurret>().LaserWeapon = beam.AddComponent<WSP_LaserBeam>();
                 iveLevel.hazards.Add(hazard.transform);
                 iveLevel.hazards.Add(null);
-                GameObject robot = Make("Robot", 22, 0.5f, 0, null, "Enemy");
+                GameObject robot = Make("Robot", 22, 0.5f, 4, null, "Enemy");
                 robot.layer = LayerMask.NameToLayer("Enemy");
                 robot.AddComponent<EnemyAI>();
                 robot.AddComponent<Health>().currentHealth = robot.GetComponent<Health>().maxHealth = 3;
                 Box(robot, 1, 1, 1);
-                GameObject button = Make("Abutton", 28, 0.25f, 0, level.transform);
+                GameObject button = Make("Abutton", 28, 0.25f, -6, level.transform);
                 button.AddComponent<TriggerParent>().valueForParent = 2;
                 Box(button, 1.5f, 0.5f, 1.5f, true);
                 Sound(button, "button");
-                GameObject ramp = Make("Aramp", 32, -1, 0, level.transform);
+                GameObject ramp = Make("Aramp", 32, -1, -6, level.transform);
                 Box(ramp, 3, 1, 4);
                 Sound(ramp, "ramp");
                 GameObject belt = Make("Conveyor", 34, 0, 4);

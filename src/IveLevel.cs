@@ -310,6 +310,8 @@ public class IveLevel : MonoBehaviour {
 			});
 			break;
 		case "Door_Open":
+			// Off until the doors have closed again, so entering while they are open cannot push them further.
+			trigger.GetComponent<Collider>().enabled = false;
 			GameObject goLeft = GameObject.Find("Door_"+trigger.valueForParent.ToString()+"_L");
 			if(goLeft) {
 				Transform tDoorLeft = goLeft.transform;
@@ -321,7 +323,7 @@ public class IveLevel : MonoBehaviour {
 				tDoorLeft.DOLocalMove(tDoorLeft.eulerAngles.y == 0 ? tDoorLeft.localPosition - Vector3.right : tDoorLeft.localPosition - Vector3.forward, 0.6f).OnComplete(()=>{
 					// Close after 6 s, on an unscaled timer so pause does not hold the door open.
 					DOVirtual.DelayedCall(6f, ()=> {
-						tDoorLeft.DOLocalMove(tDoorLeft.eulerAngles.y == 0 ? tDoorLeft.localPosition + Vector3.right : tDoorLeft.localPosition + Vector3.forward, 0.6f);
+						tDoorLeft.DOLocalMove(tDoorLeft.eulerAngles.y == 0 ? tDoorLeft.localPosition + Vector3.right : tDoorLeft.localPosition + Vector3.forward, 0.6f).OnComplete(()=> trigger.GetComponent<Collider>().enabled = true);
 					}, true);
 				});
 				goLeft.audio.Play();

@@ -19,26 +19,27 @@ namespace UnityEngine
         private bool playing;
         private float startedAt, startOffset, heldTime;
 
-        /// <summary>Audio runs on unscaled time, as the engine's does.</summary>
+        /// <summary>Audio runs on unscaled time, as the engine's does; a finished clip is back at 0.</summary>
         public float time
         {
             get
             {
                 if (!playing) return heldTime;
                 float t = Mathf.Max(0, startOffset + Time.unscaledTime - startedAt);
-                return loop && clip ? t % clip.length : t;
+                return !clip ? t : loop ? t % clip.length : t < clip.length ? t : 0;
             }
             set { if (playing) { startOffset = value; startedAt = Time.unscaledTime; } else heldTime = value; }
         }
 
         public bool isPlaying { get { return playing && clip && (loop || startOffset + Time.unscaledTime - startedAt < clip.length); } }
 
+        /// <summary>Resumes a paused clip; else plays from the start.</summary>
         public void Play() { PlayDelayed(0); }
         public void PlayDelayed(float delay)
         {
-            if (isPlaying) heldTime = 0;
+            startOffset = playing ? 0 : heldTime;
+            heldTime = 0;
             playing = true;
-            startOffset = heldTime;
             startedAt = Time.unscaledTime + delay;
         }
         public void Pause() { heldTime = time; playing = false; }
