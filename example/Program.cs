@@ -39,7 +39,7 @@ public static class Program
         {
             case "wait": Engine.Run(Number(w[1])); break;
             case "frames": for (int i = int.Parse(w[1]); i > 0; i--) Engine.Step(); break;
-            case "click": Input.Click(Number(w[1]), Screen.height - Number(w[2])); Engine.Step(); break;
+            case "click": Input.Click(Number(w[1]), Screen.height - Number(w[2])); Engine.Step(); Engine.Step(); break;
             case "press": Input.SetButton(w[1], true); break;
             case "release": Input.SetButton(w[1], false); break;
             case "tap": Input.SetButton(w[1], true); Engine.Step(); Input.SetButton(w[1], false); Engine.Step(); break;
@@ -62,7 +62,7 @@ public static class Program
             case "screen":
                 foreach (GUIDrawn d in GUI.screen) Console.WriteLine("  " + d);
                 break;
-            case "show": Show(w[1]); break;
+            case "show": Show(string.Join(" ", w.Skip(1))); break;
             case "prefs":
                 foreach (var p in PlayerPrefs.entries) Console.WriteLine("  " + p.Key + " = " + p.Value);
                 break;

@@ -126,11 +126,12 @@ public static class Scenes
         move.landSound = Resources.Load<AudioClip>("land");
         move.groundedFX = Inactive(Make("GroundedFX", 0, 0, 0));
         move.sidescroller = n == 6;
+        move.secondJumpForce = new Vector3(0, 15, 0);
+        move.thirdJumpForce = new Vector3(0, 17, 0);
         Make("LookTarget", startX, y + 1, 0, player.transform);
         move.floorChecks = Make("FloorChecks", startX, y, 0, player.transform).transform;
-        Make("Check1", startX, y, 0, move.floorChecks);
-        Make("Check2", startX - 0.4f, y, 0, move.floorChecks);
-        Make("Check3", startX + 0.4f, y, 0, move.floorChecks);
+        Make("Check0", startX, y, 0, move.floorChecks);
+        for (int i = 1; i <= 4; i++) Make("Check" + i, startX + (i < 3 ? -0.4f : 0.4f), y, i % 2 == 0 ? -0.4f : 0.4f, move.floorChecks);
         player.AddComponent<Throwing>().missilePrefab = Inactive(Make("Missile", 0, 0, 0));
         player.AddComponent<Health>();
 
@@ -178,7 +179,7 @@ public static class Scenes
                 turret.GetComponent<WSP_HRezBeamTurret>().LaserWeapon = beam.AddComponent<WSP_LaserBeam>();
                 iveLevel.hazards.Add(hazard.transform);
                 iveLevel.hazards.Add(null);
-                GameObject robot = Make("Robot", 22, 0.5f, 4, null, "Enemy");
+                GameObject robot = Make("Robot", 22, 0.5f, 0, null, "Enemy");
                 robot.layer = LayerMask.NameToLayer("Enemy");
                 robot.AddComponent<EnemyAI>();
                 robot.AddComponent<Health>().currentHealth = robot.GetComponent<Health>().maxHealth = 3;
@@ -208,7 +209,7 @@ public static class Scenes
                 Box(doorOpen.gameObject, 2, 2, 4, true);
                 Sound(Make("Door_1_L", 11.5f, 1, 3), "doorOpen");
                 Make("Door_1_R", 12.5f, 1, 3);
-                GameObject platform = Make("Platform", 20, 0.5f, 0, null, "MovingPlatform");
+                GameObject platform = Make("Platform", 20, 0.5f, -6, null, "MovingPlatform");
                 platform.AddComponent<Rigidbody>().isKinematic = true;
                 Box(platform, 4, 1, 4);
                 platform.transform.DOMoveX(28, 4).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);

@@ -85,7 +85,7 @@ public class Throwing : MonoBehaviour
 	private void Shoot()
 	{
 		Missile missile = new Missile();
-		missile.gameObject = Spawn(missilePrefab, transform.position + Vector3.up * 0.5f + transform.forward * 0.6f);
+		missile.gameObject = Spawn(missilePrefab, transform.position + Vector3.up * 0.2f + transform.forward * 0.6f);
 		if(!missile.gameObject) return;
 		missile.direction = transform.forward;
 		missile.timeLeft = missileLife;

@@ -59,7 +59,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         private Vector3 bodyVelocity, movedVelocity, lastPosition;
-        private bool tracked;
+        private float lastTime = -1;
         public bool useGravity = true;
         public bool isKinematic;
         public float mass = 1;
@@ -92,23 +92,27 @@ namespace UnityEngine
 
         internal void Step(float dt, List<Collider> solids)
         {
-            Vector3 now = transform.position;
-            movedVelocity = tracked ? (now - lastPosition) / dt : Vector3.zero;
-            tracked = true;
-            if (!isKinematic)
+            if (isKinematic)
             {
-                transform.position = now + bodyVelocity * dt;
-                Collider own = GetComponent<Collider>();
-                if (own && own.Live && !own.isTrigger)
-                    foreach (Collider other in solids)
-                        if (other.Live && other.attachedRigidbody != this) PushOut(own, other);
-                if (useGravity) bodyVelocity.y -= 9.81f * dt;
+                // Moved by scripts once a frame: the speed is measured from frame to frame.
+                if (Time.time > lastTime)
+                {
+                    movedVelocity = lastTime >= 0 ? (transform.position - lastPosition) / (Time.time - lastTime) : Vector3.zero;
+                    lastPosition = transform.position;
+                    lastTime = Time.time;
+                }
+                return;
             }
-            lastPosition = transform.position;
+            transform.position += bodyVelocity * dt;
+            Collider own = GetComponent<Collider>();
+            if (own && own.Live && !own.isTrigger)
+                foreach (Collider other in solids)
+                    if (other.Live && other.attachedRigidbody != this) PushOut(own, other, dt);
+            if (useGravity) bodyVelocity.y -= 9.81f * dt;
         }
 
         /// <summary>Moves the body out of the other box along the shallowest axis.</summary>
-        private void PushOut(Collider own, Collider other)
+        private void PushOut(Collider own, Collider other, float dt)
         {
             Bounds a = own.bounds, b = other.bounds;
             if (!a.Intersects(b)) return;
@@ -122,6 +126,10 @@ namespace UnityEngine
             transform.position += n * (sign * depth[axis]);
             if (axis == 0 && bodyVelocity.x * sign < 0) bodyVelocity.x = 0;
             if (axis == 1 && bodyVelocity.y * sign < 0) bodyVelocity.y = 0;
+            // Friction: a body resting on a moving kinematic body is carried along.
+            Rigidbody carrier = other.attachedRigidbody;
+            if (axis == 1 && sign > 0 && carrier && carrier.isKinematic)
+                transform.position += new Vector3(carrier.velocity.x, 0, carrier.velocity.z) * dt;
             if (axis == 2 && bodyVelocity.z * sign < 0) bodyVelocity.z = 0;
             gameObject.SendMessage("OnCollisionStay", new Collision { collider = other });
             if (other) other.gameObject.SendMessage("OnCollisionStay", new Collision { collider = own });
