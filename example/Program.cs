@@ -104,6 +104,7 @@ public static class Program
         if (v == null || (v is UnityEngine.Object && !(UnityEngine.Object)v)) return "null";
         if (v is float) return ((float)v).ToString("0.##");
         if (v is string) return "\"" + v + "\"";
+        if (v is Material) return "material " + ((Material)v).name + " offset " + ((Material)v).GetTextureOffset("_MainTex");
         if (v is UnityEngine.Object) return ((UnityEngine.Object)v).name;
         if (v is IDictionary)
         {

@@ -234,9 +234,9 @@ public static class Scenes
                 break;
             case 8:
                 Survival survival = level.AddComponent<Survival>();
-                Transform groupA = Make("SpawnA", 10, y, 5).transform, groupB = Make("SpawnB", 20, y, -5).transform;
-                for (int i = 0; i < 3; i++) Make("A" + i, 8 + i * 3, y, 6, groupA);
-                for (int i = 0; i < 2; i++) Make("B" + i, 18 + i * 4, y, -6, groupB);
+                Transform groupA = Make("SpawnA", 15, y, 0).transform, groupB = Make("SpawnB", 15, y, -6).transform;
+                for (int i = 0; i < 3; i++) Make("A" + i, 15 + i * 3, y, 0, groupA);
+                for (int i = 0; i < 2; i++) Make("B" + i, 15 + i * 4, y, -6, groupB);
                 Set(survival, "spawnPositions", new[] { groupA, groupB });
                 Set(survival, "enemyPrefabs", new[] { Enemy("Crawler", 2), Enemy("Walker", 3) });
                 Set(survival, "counterStyle", new GUIStyle { fontSize = 35 });
@@ -260,6 +260,7 @@ public static class Scenes
     {
         GameObject boss = Make("TRex", 575, floorY + 0.1f, 10, null, "Enemy");
         boss.layer = LayerMask.NameToLayer("Enemy");
+        boss.transform.rotation = Quaternion.Euler(0, 270, 0);
         TRexBot bot = boss.AddComponent<TRexBot>();
         Box(boss, 4, 4, 4, true).center = new Vector3(0, 2, 0);
         bot.health = boss.AddComponent<Health>();
