@@ -21,7 +21,7 @@ public static class Play
     public static void ToControl(int scene)
     {
         From(scene);
-        Wait(4.5f);
+        Wait(6);
         if (scene == 1)
         {
             for (int i = 0; i < 3; i++) Tap("Jump");
