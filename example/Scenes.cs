@@ -66,7 +66,8 @@ public static class Scenes
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 
-    private static GameGUI Gui(GameObject camera)
+    /// <summary>A camera with the game's GUI and its styles.</summary>
+    public static GameGUI Gui(GameObject camera)
     {
         camera.AddComponent<Camera>();
         GameGUI gui = camera.AddComponent<GameGUI>();
