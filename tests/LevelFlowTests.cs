@@ -187,9 +187,14 @@ public class LevelFlowTests
         Assert.Same(ramp, button.parent);
         Assert.Equal(0.75f, button.position.y - ramp.position.y, 2);
         Assert.False(button.GetComponent<TriggerParent>().enabled);
-        Play.Wait(3.2f);
-        Assert.Equal(2, ramp.localPosition.y, 1);
-        Play.Wait(3.8f);
+        float top = -1;
+        for (int i = 0; i < 200; i++)
+        {
+            Engine.Step();
+            top = Mathf.Max(top, ramp.localPosition.y);
+        }
+        Assert.Equal(2, top, 2);
+        Play.Wait(1);
         Assert.Equal(-1, ramp.localPosition.y, 2);
         Assert.Equal(0.25f, button.position.y, 2);
         Assert.True(button.GetComponent<TriggerParent>().enabled);

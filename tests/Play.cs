@@ -51,10 +51,15 @@ public static class Play
     public static GameObject Find(string name) { return GameObject.Find(name); }
     public static GameObject Player { get { return Find("Player"); } }
 
+    /// <summary>Puts the player at a point, at rest, with its move target updated there.</summary>
     public static void Teleport(float x, float y, float z)
     {
-        Player.transform.position = new Vector3(x, y, z);
-        Player.rigidbody.velocity = Vector3.zero;
+        for (int i = 0; i < 2; i++)
+        {
+            if (i == 1) Engine.Step();
+            Player.transform.position = new Vector3(x, y, z);
+            Player.rigidbody.velocity = Vector3.zero;
+        }
     }
 
     public static bool Shows(string text) { return GUI.screen.Any(d => d.text == text); }
