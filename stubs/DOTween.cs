@@ -23,7 +23,7 @@ namespace DG.Tweening
     public enum LogBehaviour { Default, Verbose, ErrorsOnly }
     public enum LoopType { Restart, Yoyo }
     public enum PathType { Linear, CatmullRom }
-    public enum PathMode { Ignore, Full3D }
+    public enum PathMode { Full3D }
     public enum RotateMode { Fast }
     public enum Ease { Linear, InExpo, OutExpo, InCirc, OutQuad, InOutCubic, OutBack, InOutBack, InBounce, OutBounce, InOutBounce }
 

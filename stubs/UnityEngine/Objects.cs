@@ -194,7 +194,6 @@ namespace UnityEngine
             set { localRot = parentTransform ? Quaternion.Inverse(parentTransform.rotation) * value : value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         /// <summary>Setting the parent keeps the world position and rotation.</summary>
