@@ -11,14 +11,19 @@ public class HubTests
         Play.Wait(16);
     }
 
+    /// <summary>The level buttons the selector draws, in order.</summary>
+    private static string[] LevelButtons()
+    {
+        return GUI.screen.Where(d => d.kind == "button" && d.text != "").Select(d => d.text).ToArray();
+    }
+
     [Fact]
     public void HubOpensTheSelectorWhereAClickSelectsAndPlayLoadsTheLevel()
     {
         ToSelector(() => { PlayerPrefs.SetInt("levelDone_3", 1); PlayerPrefs.SetInt("levelDone_4", 1); });
         Assert.NotNull(Play.Find("infobot").animation.clip);
         Assert.Equal(new Rect(7, 13, 938, 520).ToString(), Play.Drawn("window").rect.ToString());
-        string[] buttons = GUI.screen.Where(d => d.kind == "button" && d.text != "").Select(d => d.text).ToArray();
-        Assert.Equal(new[] { "Tutorial", "BEL Core", "Level 3", "Level 4", "Level 5" }, buttons);
+        Assert.Equal(new[] { "Tutorial", "BEL Core", "Level 3", "Level 4", "Level 5" }, LevelButtons());
         Assert.Equal("bigButtonGreen", GUI.screen.First(d => d.text == "Tutorial").texture);
 
         Play.Click(560, 140);
@@ -33,8 +38,7 @@ public class HubTests
     public void SelectorListsLevelsUpToOnePastTheHighestDoneAndPlayWithNoClickLoadsOne()
     {
         ToSelector(() => PlayerPrefs.SetInt("levelDone_6", 1));
-        string[] buttons = GUI.screen.Where(d => d.kind == "button" && d.text != "").Select(d => d.text).ToArray();
-        Assert.Equal(new[] { "Tutorial", "BEL Core", "Level 3", "Level 6", "Level 7" }, buttons);
+        Assert.Equal(new[] { "Tutorial", "BEL Core", "Level 3", "Level 6", "Level 7" }, LevelButtons());
         Play.Click(790, 468);
         Play.Wait(2.5f);
         Assert.Equal(1, Application.loadedLevel);
