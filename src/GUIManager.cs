@@ -116,11 +116,8 @@ public class GUIManager : MonoBehaviour
 		} else {
             DOTween.PlayAll();
             Time.timeScale = 1;
-			// After resuming, the life bar is hidden again when health is full.
-			if(playerHealth.currentHealth == playerHealth.maxHealth)
-			{
+			// After resuming, the life bar shows while health is below full.
 				gameGUI.setProgressVisible("lifeBar", playerHealth.currentHealth != playerHealth.maxHealth);			
-			}
 			// The coin counter stays hidden until at least one coin has been collected.
 			if(coinsCollected > 0){
 				gameGUI.setLabelVisible("coins", true);

@@ -84,6 +84,10 @@ public class HubTests
         Play.Player.GetComponent<Health>().GetDamage(4);
         Play.Wait(0.1f);
         Assert.Equal(268 * 0.6f, Play.Drawn("lifeBar").rect.width, 1);
+        Play.Tap("Start");
+        Assert.Null(Play.Drawn("lifeBar"));
+        Play.Tap("Start");
+        Assert.Equal(268 * 0.6f, Play.Drawn("lifeBar").rect.width, 1);
 
         Input.SetAxis("Horizontal", 1);
         Play.Wait(0.95f);
@@ -112,6 +116,7 @@ public class HubTests
         Assert.True(Play.Shows("Music Off"));
         Play.Click(300, 379);
         Assert.False(Play.Shows("Pause"));
+        Assert.Null(Play.Drawn("lifeBar"));
         Play.Wait(0.5f);
         Assert.NotEqual(x, hazard.position.x);
         Assert.True(PlayerMove.instance.canControl);
