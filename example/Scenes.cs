@@ -307,6 +307,8 @@ public static class Scenes
         meshBox.AddComponent<SplitMeshIntoTriangles>().explosionMaterial = new Material { name = "wood" };
         GameObject piecesBox = Make("WoodBox", 566, floorY + 0.5f, 2, boxes.transform, "Trigger");
         Box(piecesBox, 1, 1, 1);
+        piecesBox.AddComponent<MeshRenderer>();
+        Sound(piecesBox, "woodBreak");
         SplitMeshIntoTriangles pieces = piecesBox.AddComponent<SplitMeshIntoTriangles>();
         pieces.explosionType = SplitMeshIntoTriangles.ExplosionTypes.PIECES;
         pieces.spawnPieces = new[] { Inactive(Make("Plank", 0, 0, 0)), Inactive(Make("Board", 0, 0, 0)) };

@@ -130,7 +130,7 @@ public class GUIManager : MonoBehaviour
 		gameGUI.setButtonEnabled ("exitToMainMenu", pause);
 		gameGUI.setButtonEnabled ("resumeGame", pause);
 		gameGUI.setButtonEnabled ("muteMusic", pause);
-		PlayerMove.instance.canControl = !pause;
+		if (PlayerMove.instance != null) PlayerMove.instance.canControl = !pause;
 		IveLevel.instance.paused = pause;
 	}
 
@@ -212,7 +212,7 @@ public class GUIManager : MonoBehaviour
 		storyStyle.wordWrap = true;
 		storyStyle.alignment = TextAnchor.MiddleCenter;
 		storyStyle.margin = new RectOffset(10, 10, 10, 10);
-		gameGUI.createStory ("levelStory", level.storyParts,true, 600, 307, 597, 235, storyStyle,  388, 322, 474, 172,
+		gameGUI.createStory ("levelStory", level.storyParts,true, 388, 322, 474, 172, storyStyle,  600, 307, 597, 235,
 		                     Resources.Load<Texture2D>("GUI/messagebg"), 
 		                     delegate() {
 								// Each dialog part grows the text box from zero width to 474 over
@@ -473,7 +473,7 @@ public class GUIManager : MonoBehaviour
 				(PlayerMove.instance != null && PlayerMove.instance.PlayerWantsToPause)
 				|| Input.GetButtonUp("Start") || Input.GetKeyUp(KeyCode.Escape) 
 				|| Moga_Input.GetButtonUp("Start")
-			   || PlayerMove.instance.PlayerWantsToPause
+			   || (PlayerMove.instance != null && PlayerMove.instance.PlayerWantsToPause)
 		   ))
 		{
 			PauseGame(!IveLevel.instance.paused);

@@ -178,10 +178,10 @@ public class GameGUI : MonoBehaviour {
 			}
 		}
 
-		// Set after the first action runs in this pass, so only one element fires. Buttons are
-		// checked before warnings and warnings before questions, so an earlier element wins an
-		// overlapping click.
-		bool canCall = false; // flag to prevent multiple calls
+		// OnGUI runs several times a frame, so only the mouse-up event's pass may act. Set after
+		// the first action runs in it, so only one element fires. Buttons are checked before
+		// warnings and warnings before questions, so an earlier element wins an overlapping click.
+		bool canCall = Event.current.type != EventType.MouseUp; // flag to prevent multiple calls
 
 		if (buttons.Count > 0) {
 
@@ -641,8 +641,8 @@ public class GameGUI : MonoBehaviour {
 			return;
 		}
 
-		// The argument order matches the constructor: text rect and style, then dialog rect as
-		// labelRect. The constructor maps them to its own field names.
+		// The argument order matches the constructor: text rect and style, then dialog rect and
+		// background.
 		stories.Add (new Story (name, storyParts, isVisible, new Rect (x1, y1, width1, height1), labelStyle, 
 			new Rect (x2, y2, width2, height2), background, tapFunction, onComplete, inputButtonName, 
 			new Rect (x3, y3, width3, height3), characterImage));
@@ -1005,7 +1005,7 @@ public class GameGUI : MonoBehaviour {
 		public Rect characterRect;
 		public Texture2D characterImage;
 
-		public Story(string _name, List<string> _pieces, bool _visible, Rect _dialogRect, GUIStyle _textStyle, Rect _labelRect, Texture2D _background, buttonFunction _nextFunction, 
+		public Story(string _name, List<string> _pieces, bool _visible, Rect _labelRect, GUIStyle _textStyle, Rect _dialogRect, Texture2D _background, buttonFunction _nextFunction, 
 			buttonFunction _endFunction, string _inputButtonName, Rect _characterRect, Texture2D _characterImage) {
 			name = _name;
 			pieces = _pieces;

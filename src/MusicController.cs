@@ -9,10 +9,13 @@ public class MusicController : MonoBehaviour
 
 	void Awake ()
 	{
-        // The first instance becomes the shared one; a later one never replaces it.
+        // The first instance becomes the shared one; a later one never replaces it and goes.
         if (instance == null) {
 			instance = this;
-		} 
+		} else {
+			Destroy (gameObject);
+			return;
+		}
 
 		DontDestroyOnLoad (gameObject); // Make sure this gameobject stays between scenes... so the music doesn't reset!
 

@@ -249,8 +249,8 @@ public class PlayerMove : MonoBehaviour
 		// Set players destination
 		moveDirection = transform.position + direction;
 		
-		// Only x velocity feeds Speed, so movement along z does not raise it.
-		animator.SetFloat("Speed", Mathf.Abs(rigidbody.velocity.x));
+		// The ground speed, along x and z, feeds Speed.
+		animator.SetFloat("Speed", new Vector3(rigidbody.velocity.x, 0, rigidbody.velocity.z).magnitude);
 	}
 
 	private void FixedUpdate() 

@@ -136,6 +136,14 @@ public class SplitMeshIntoTriangles : MonoBehaviour
 					Instantiate(G, transform.position, Quaternion.Euler(new Vector3(0,0,0)));
 				}
 			}
+			if (sfx != null && sfx.clip != null)
+			{
+				// Hidden and out of the way, but kept until the delayed sound has played.
+				renderer.enabled = false;
+				collider.enabled = false;
+				Destroy(gameObject, 1.5f + sfx.clip.length);
+				break;
+			}
 			DestroyImmediate(gameObject);
 			break;
 		}

@@ -84,7 +84,7 @@ public class Survival : MonoBehaviour {
             }
         }
         gameGUI.updateLabel("enemiesCounter", enemies.Count.ToString() + " robots left");
-        if (enemies.Count == 0)
+        if (enemies.Count == 0 && spawnPositions.Length == enemyPrefabs.Length)
         {
             // Int Range excludes 12, so a new wave has 3 to 11 rounds.
             SpawnMonsters(Random.Range(3, 12));

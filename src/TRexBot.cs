@@ -422,10 +422,10 @@ public class TRexBot : MonoBehaviour {
                    float distance = Vector3.Distance(tTransform.position, tPlayer.position);
                    if (distance < 7.0f)
                    {
-                       // rotation.y is a quaternion component, never above 1, so only the second
-                       // clause, boss to the right of the player, can trigger damage.
-                       if ((tTransform.rotation.y > 180.0f && tTransform.position.x < tPlayer.position.x) || 
-                           (tTransform.rotation.y < 180.0f && tTransform.position.x > tPlayer.position.x))
+                       // Only a player in front is hurt: facing 270 (-x) the player is to the
+                       // left, facing 90 (+x) to the right.
+                       if ((tTransform.eulerAngles.y > 180.0f && tTransform.position.x > tPlayer.position.x) || 
+                           (tTransform.eulerAngles.y < 180.0f && tTransform.position.x < tPlayer.position.x))
                        {
                            dealDamage.Attack(tPlayer.gameObject, 3, 2.0f, 10.0f);
                        }
@@ -449,6 +449,7 @@ public class TRexBot : MonoBehaviour {
             case TRexBotStates.JUMP:
                 if (Time.time - lastStateTime > afterJumpWait)
                 {
+                    state = TRexBotStates.IDLE;
                     // After a jump, 49% go to shooting and 51% to flame.
                     if(UnityEngine.Random.Range(0, 100) > 50)
                     {
@@ -467,11 +468,10 @@ public class TRexBot : MonoBehaviour {
     
     void VulcanSoundPlay(AudioClip clip)
     {
-        // lastSound is reset to 0 after each play, so this gate always passes. The rate limit
-        // actually comes from the VulcanShot cadence.
+        // At most one vulcan sound every vulcanHitDelay seconds.
         if (lastSound == 0.0f || Time.time - lastSound >= vulcanHitDelay)
         {
-            AudioSource audioSource = F3DPool.instance.SpawnAudio(clip, leftArm, null);
+            AudioSource audioSource = F3DPool.instance.SpawnAudio(clip, tTransform.TransformPoint(leftArm), null);
             if (audioSource != null)
             {
                 audioSource.pitch = UnityEngine.Random.Range(0.95f, 1.0f);
@@ -479,7 +479,7 @@ public class TRexBot : MonoBehaviour {
                 audioSource.minDistance = 7.0f;
                 audioSource.loop = false;
                 audioSource.Play();
-                lastSound = 0.0f;
+                lastSound = Time.time;
             }
         }
     }

@@ -43,6 +43,28 @@ public class BossTests
     }
 
     [Fact]
+    public void FlameHurtsOnlyInFrontAndAfterAJumpTheBossWaitsForOneMove()
+    {
+        StartFight();
+        Play.Wait(15.2f);
+        TRexBot boss = Boss;
+        Health player = Play.Player.GetComponent<Health>();
+        PlayerMove.instance.Deactivate();
+        boss.transform.rotation = Quaternion.Euler(0, 90, 0);
+        Play.Player.transform.position = new Vector3(556, -7.3f, -1);
+        Play.Wait(0.2f);
+        Assert.Equal(10, player.currentHealth);
+        Play.Player.transform.position = new Vector3(563, -7.3f, -1);
+        Play.Wait(0.2f);
+        Assert.True(player.currentHealth < 10);
+
+        Random.seed = 3;
+        for (int i = 0; i < 3000 && State(boss) != "JUMP"; i++) Engine.Step();
+        Play.Wait(0.5f);
+        Assert.Equal("IDLE", State(boss));
+    }
+
+    [Fact]
     public void ShotDownTheBossOpensTheWayToTheExit()
     {
         StartFight();
@@ -85,16 +107,19 @@ public class BossTests
         Transform wall = Engine.allObjects.First(g => g.name == "WoodBoxesWall").transform;
         wall.gameObject.SetActive(true);
         GameObject meshBox = wall.GetChild(0).gameObject, piecesBox = wall.GetChild(1).gameObject;
+        Engine.Step();
         meshBox.GetComponent<SplitMeshIntoTriangles>().Explode();
         piecesBox.GetComponent<SplitMeshIntoTriangles>().Explode();
-        Assert.False(piecesBox);
+        Assert.False(piecesBox.renderer.enabled || piecesBox.collider.enabled);
         Assert.Equal(piecesBox.transform.position, Play.Find("Plank").transform.position);
         Assert.Equal(piecesBox.transform.position, Play.Find("Board").transform.position);
 
         GameObject[] triangles = Engine.allObjects.Where(g => g.name.StartsWith("Triangle ")).ToArray();
         Assert.Equal(12, triangles.Length);
         Assert.Equal(0.2f, Time.timeScale);
-        Play.Wait(3.5f);
+        Play.Wait(0.9f);
+        Assert.True(piecesBox.audio.isPlaying);
+        Play.Wait(2.6f);
         Assert.Equal(0.2f, Time.timeScale);
         Assert.True(triangles.All(t => Vector3.Distance(t.transform.position, meshBox.transform.position) > 0.3f));
         Play.Wait(1);
@@ -104,6 +129,7 @@ public class BossTests
         Assert.True(triangles.Any(t => t));
         Play.Wait(1.1f);
         Assert.False(triangles.Any(t => t));
+        Assert.False(piecesBox);
     }
 
     private static Health[] Enemies()

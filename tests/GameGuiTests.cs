@@ -38,6 +38,17 @@ public class GameGuiTests
     }
 
     [Fact]
+    public void StoryDrawsItsTextInTheFirstRectAndItsBackgroundInTheSecond()
+    {
+        GameGUI gui = Gui();
+        gui.createStory("story", new System.Collections.Generic.List<string> { "Hello" }, true, 10, 20, 30, 40, new GUIStyle(),
+            100, 200, 300, 100, Resources.Load<Texture2D>("GUI/bg"), () => { }, () => { }, "Jump", 0, 0, 5, 5, Resources.Load<Texture2D>("GUI/face"));
+        Engine.Step();
+        Assert.Equal("(10, 20, 30, 40)", GUI.screen.Single(d => d.text == "Hello").rect.ToString());
+        Assert.Equal("(100, 200, 300, 100)", Play.Drawn("bg").rect.ToString());
+    }
+
+    [Fact]
     public void InformationFadesInHoldsFadesOutAndGoesAfterItsDelay()
     {
         GameGUI gui = Gui();

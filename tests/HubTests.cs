@@ -147,6 +147,12 @@ public class HubTests
         Play.Find("VirtualJoysticks").SendMessage("OnButtonPausePressed");
         Engine.Step();
         Assert.True(IveLevel.instance.paused);
+
+        PlayerMove.instance = null;
+        Play.Tap("Start");
+        Play.Tap("Start");
+        Assert.True(IveLevel.instance.paused);
+        Assert.Equal(0, Engine.exceptions);
         Play.Click(498, 267);
         Play.Wait(2.5f);
         Assert.Equal(0, Application.loadedLevel);

@@ -104,8 +104,14 @@ namespace UnityEngine
             }
 
             Broadcast("LateUpdate");
-            GUI.BeginPass();
-            Broadcast("OnGUI");
+            bool released = Input.GetMouseButtonUp(0) || Input.touches.Any(t => t.phase == TouchPhase.Ended);
+            foreach (EventType type in new[] { EventType.Layout, EventType.MouseUp, EventType.Repaint })
+            {
+                if (type == EventType.MouseUp && !released) continue;
+                Event.current.type = type;
+                GUI.BeginPass();
+                Broadcast("OnGUI");
+            }
             GUI.EndPass();
 
             foreach (var d in destroys.ToArray())

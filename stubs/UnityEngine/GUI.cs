@@ -1,11 +1,21 @@
-// Stand-in for the Unity engine's immediate-mode GUI: each OnGUI pass records what it drew
-// (images, labels, buttons with their rects, texts, textures and alpha) as the screen, and a
-// button reports the frame's mouse release inside its rect. Also the styles and textures.
+// Stand-in for the Unity engine's immediate-mode GUI: OnGUI runs once for each event of a frame
+// (layout, a mouse release, repaint); the repaint pass's drawing (images, labels, buttons with
+// their rects, texts, textures and alpha) is the screen, and a button reports a mouse release
+// inside its rect in the mouse-up pass. Also the styles and textures.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    public enum EventType { MouseUp, Repaint, Layout }
+
+    /// <summary>The event that the current OnGUI pass handles.</summary>
+    public class Event
+    {
+        public EventType type = EventType.Repaint;
+        public static Event current = new Event();
+    }
 
     public class Texture : Object { }
     public class Texture2D : Texture { }
@@ -71,7 +81,7 @@ namespace UnityEngine
         public static bool Button(Rect position, string text, GUIStyle style)
         {
             Rect r = Record("button", position, text, style.normal.background);
-            return Input.GetMouseButtonUp(0) && r.width > 0 && r.height > 0
+            return Event.current.type == EventType.MouseUp && Input.GetMouseButtonUp(0) && r.width > 0 && r.height > 0
                 && r.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y));
         }
 

@@ -195,6 +195,7 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
+        public Vector3 TransformPoint(Vector3 point) { return rotation * point + position; }
 
         /// <summary>Setting the parent keeps the world position and rotation.</summary>
         public Transform parent
