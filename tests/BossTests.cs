@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J22 boss fight, J21 breakables, J23 survival waves, J24 UV scrolling.</summary>
+/// <summary>Boss fight, breakables, survival waves and UV scrolling.</summary>
 public class BossTests
 {
     private static TRexBot Boss { get { return Play.Find("TRex").GetComponent<TRexBot>(); } }

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J25: the GameGUI calls that the game itself does not make, driven by frames.</summary>
+/// <summary>The GameGUI calls that the game itself does not make, driven by frames.</summary>
 public class GameGuiTests
 {
     private static GameGUI Gui()

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J11 hub and level selector, J12 upgrade shop, J13 HUD, J14 pause menu.</summary>
+/// <summary>Hub and level selector, upgrade shop, HUD and pause menu.</summary>
 public class HubTests
 {
     private static void ToSelector(System.Action before)

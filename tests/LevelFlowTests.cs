@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J4 walk-in, J5 story, J6 level start, J7 level end, J8 rocket, J9 doors, J10 button ramp.</summary>
+/// <summary>Walk-in, story, level start, level end, rocket, doors and button ramp.</summary>
 public class LevelFlowTests
 {
     private static Vector3 LastWaypoint()

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J15 movement, J16 jumps, J17 enemy bounce, J18 controls, J19 throwing, J20 portal.</summary>
+/// <summary>Movement, jumps, enemy bounce, controls, throwing and the portal.</summary>
 public class PlayerTests
 {
     private static Rigidbody Body { get { return Play.Player.rigidbody; } }

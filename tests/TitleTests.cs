@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J1 title, J2 start, J3 music.</summary>
+/// <summary>Title, start and music.</summary>
 public class TitleTests
 {
     [Fact]
