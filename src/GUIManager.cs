@@ -157,7 +157,7 @@ public class GUIManager : MonoBehaviour
 	public void createPauseMenu()
 	{
 		gameGUI.createImage ("blackPauseBG", Resources.Load<Texture2D> ("GUI/black"), 
-		                     0, 0, 960, 544);
+		                     0, 0, GameGUI.WIDTH, GameGUI.HEIGHT);
 		// Pause elements are created hidden and are only shown by PauseGame.
 		gameGUI.setImageVisible ("blackPauseBG", false);
 		gameGUI.createImage ("pauseBG", Resources.Load<Texture2D> ("GUI/window"), 
@@ -404,7 +404,7 @@ public class GUIManager : MonoBehaviour
                    				 gameGUI.setButtonEnabled ("level" + i.ToString (), true);
                    			 gameGUI.setButtonEnabled("upgradeButton", true);
                			});
-               			 gameGUI.createImage("upgradeBackground", Resources.Load<Texture2D>("GUI/windowUpgrade"), 0, 0, 960, 544);
+               			 gameGUI.createImage("upgradeBackground", Resources.Load<Texture2D>("GUI/windowUpgrade"), 0, 0, GameGUI.WIDTH, GameGUI.HEIGHT);
                			 gameGUI.createButton("useUpgradeButton", new Rect(230, 402, 283, 51),
 		                             delegate() {
 			                             AudioSource.PlayClipAtPoint(click2, Vector3.zero, 0.666f);

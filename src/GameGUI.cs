@@ -95,16 +95,16 @@ public class GameGUI : MonoBehaviour {
 		hr = h / HEIGHT;
 
 		// Text scale
-		buttonStyle.fontSize = (int)w / 960 * buttonFontSize;
+		buttonStyle.fontSize = (int)w / WIDTH * buttonFontSize;
 
-		int maxFontSize = (int)w / 960 * labelFontSize;
+		int maxFontSize = (int)w / WIDTH * labelFontSize;
 
 		alertStyle.fontSize = maxFontSize;
 		questionStyle.fontSize = maxFontSize;
 		labelStyle.fontSize = maxFontSize;
 
 		// Same integer step on height. At 1088 high the size is 60; below 544 high it is 0.
-		informationStyle.fontSize = (int)h / 544 * 30;
+		informationStyle.fontSize = (int)h / HEIGHT * 30;
 
 		Rect r = new Rect();
 
