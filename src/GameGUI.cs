@@ -276,29 +276,28 @@ public class GameGUI : MonoBehaviour {
 				r.width = it.rect.width * wr;
 				r.height = it.rect.height * hr;
 
-				// Seconds since creation, not a fraction. The notice fades in over the first half
+				// Seconds since creation. The notice fades in over the first half
 				// of delay, holds at full for 0.2 s, then fades out. For delay 4: at t = 1 alpha
 				// is 0.5, from 2 to 2.2 it is 1, and at t = 3 it is 0.25.
-				float percent = Time.time - it.start;
+				float elapsed = Time.time - it.start;
 
-				if (percent > it.delay) {
+				if (elapsed > it.delay) {
 					// Removing during the loop shifts later entries down one index.
 					removeInformation (it.name);
 				} else {
-					// This local hides the field of the same name. GUI.color is saved and restored
-					// so the fade affects only this label.
-					float alpha = 1;
+					// GUI.color is saved and restored so the fade affects only this label.
+					float opacity = 1;
 					Color c = GUI.color;
 					float half = it.delay / 2;
 
-					if (percent < half) {
-						alpha = percent / half;
-					} else if (percent > half + 0.2f) {
-						alpha = 1.0f - percent / it.delay;
+					if (elapsed < half) {
+						opacity = elapsed / half;
+					} else if (elapsed > half + 0.2f) {
+						opacity = 1.0f - elapsed / it.delay;
 					}
 
-					if (alpha != 1) {
-						GUI.color = new Color (1.0f, 1.0f, 1.0f, alpha);
+					if (opacity != 1) {
+						GUI.color = new Color (1.0f, 1.0f, 1.0f, opacity);
 					}
 
 					GUI.Label (r, it.text, it.style);
@@ -652,9 +651,9 @@ public class GameGUI : MonoBehaviour {
 		int i = stories.FindIndex (story => story.name == name);
 
 		if (i > -1) {
-			Story q = stories [i];
-			q.dialogRect = rect;
-			stories [i] = q;
+			Story story = stories [i];
+			story.dialogRect = rect;
+			stories [i] = story;
 		}
 	}
 
@@ -662,11 +661,11 @@ public class GameGUI : MonoBehaviour {
 		int i = stories.FindIndex (story => story.name == name);
 
 		if (i > -1) {
-			Story q = stories [i];
+			Story story = stories [i];
 			// GUIStyle is a reference type, so this changes the caller's style object and any
 			// other user of it.
-			q.textStyle.fontSize = fontSize;
-			stories [i] = q;
+			story.textStyle.fontSize = fontSize;
+			stories [i] = story;
 		}
 	}
 
@@ -674,9 +673,9 @@ public class GameGUI : MonoBehaviour {
 		int i = stories.FindIndex (story => story.name == name);
 
 		if (i > -1) {
-			Story q = stories [i];
-			q.labelRect = rect;
-			stories [i] = q;
+			Story story = stories [i];
+			story.labelRect = rect;
+			stories [i] = story;
 		}
 	}
 
@@ -684,9 +683,9 @@ public class GameGUI : MonoBehaviour {
 		int i = stories.FindIndex (story => story.name == name);
 
 		if (i > -1) {
-			Story q = stories [i];
-			q.characterRect = rect;
-			stories [i] = q;
+			Story story = stories [i];
+			story.characterRect = rect;
+			stories [i] = story;
 		}
 	}
 
