@@ -100,29 +100,29 @@ public class TRexBot : MonoBehaviour {
         {
             return;
         }
-        Transform transform = hTrigger.transform;
+        Transform tTrigger = hTrigger.transform;
 
-        if (transform == null)
+        if (tTrigger == null)
         {
             return;
         }
         
-        if (transform.tag == "EnemyBullet") //its a bullet
+        if (tTrigger.tag == "EnemyBullet") //its a bullet
         {
             // Retagging marks the bullet as handled, so the completion callback of its flight
             // tween does not despawn it a second time.
-            transform.tag = "destroying";
-            DOTween.Kill(transform);
+            tTrigger.tag = "destroying";
+            DOTween.Kill(tTrigger);
             if (hTrigger.hitObject.tag == "Player")
             {                
                 playerHealth.GetDamage(2);
             }
-            Transform tImpact = F3DPool.instance.Spawn(vulcanImpact, transform.position, Quaternion.identity, null);
+            Transform tImpact = F3DPool.instance.Spawn(vulcanImpact, tTrigger.position, Quaternion.identity, null);
             DOVirtual.DelayedCall(0.9f, () => F3DPool.instance.Despawn(tImpact));
             // The int Range upper bound is exclusive, so the last clip in vulcanSound is never
             // picked here.
             VulcanSoundPlay(vulcanSound[UnityEngine.Random.Range(0, vulcanSound.Length - 1)]);
-            F3DPool.instance.Despawn(transform);
+            F3DPool.instance.Despawn(tTrigger);
         }
         else if (hTrigger.name == "BossStart") //boss enable
         {
@@ -191,10 +191,10 @@ public class TRexBot : MonoBehaviour {
     		{
     			if (triggers[k].name == "WoodBox")
     			{
-    				SplitMeshIntoTriangles componentInChildren = triggers[k].GetComponent<SplitMeshIntoTriangles>();
-    				if (componentInChildren != null)
+    				SplitMeshIntoTriangles splitMesh = triggers[k].GetComponent<SplitMeshIntoTriangles>();
+    				if (splitMesh != null)
     				{
-                        componentInChildren.Explode();
+                        splitMesh.Explode();
     				}
     			}
     		}
@@ -486,20 +486,20 @@ public class TRexBot : MonoBehaviour {
     
     void VulcanShot()
     {
-        Vector3 vector = leftArm;
-        ParticleSystem particleSystem = leftPfx;
+        Vector3 arm = leftArm;
+        ParticleSystem armPfx = leftPfx;
         lastVulcanShot = Time.time;
         if (!useLeftArm)
         {
-            vector = rightArm;
-            particleSystem = rightPfx;
+            arm = rightArm;
+            armPfx = rightPfx;
         }        
         // The bullet is spawned under the boss so the arm offset and rotation are applied in local
         // space. It is then detached so it flies independently of the boss.
         Transform tBullet = F3DPool.instance.Spawn(vulcanProjectile, Vector3.zero, Quaternion.identity, tTransform);
         tBullet.GetComponent<TriggerParent>().notifyThis = tTransform;
         tBullet.tag = "EnemyBullet";
-        tBullet.localPosition = vector;
+        tBullet.localPosition = arm;
         tBullet.localRotation = Quaternion.Euler(bulletRotation + UnityEngine.Random.onUnitSphere);
         tBullet.parent = null;
         tBullet.DOMove(tBullet.position + tBullet.forward * 30.0f, 2.0f).OnComplete(() =>
@@ -515,7 +515,7 @@ public class TRexBot : MonoBehaviour {
         {
             currentTween = tTransform.DOShakeRotation(1.0f, Vector3.up * 33.0f, 6, 90.0f);
         }
-        particleSystem.Emit(1);
+        armPfx.Emit(1);
         VulcanSoundPlay(vulcanSound[6]);                
         // Alternates arms between shots.
         useLeftArm = !useLeftArm;
