@@ -64,16 +64,16 @@ public class Menu : MonoBehaviour
         });
         gameGui.createImage("logo", guiTextures[0], 158f, -100f, 688f, 446f);
         if(menuBall) {
-            GameObject[] goes = GameObject.FindGameObjectsWithTag("Enemy");
+            GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");
             // One extra slot holds the player's position as the final waypoint.
-            Vector3[] path = new Vector3[goes.Length + 1];
-            for(int i = 0; i < goes.Length; i++) {
-                path[i] = goes[i].transform.position;
+            Vector3[] path = new Vector3[enemies.Length + 1];
+            for(int i = 0; i < enemies.Length; i++) {
+                path[i] = enemies[i].transform.position;
             }
-            path[goes.Length] = ive.transform.position;
-            // Duration is goes.Length/2 in integer division. With fewer than two enemies it is 0,
-            // and the ball jumps.
-            menuBall.DOPath(path, goes.Length/2, PathType.CatmullRom, PathMode.Full3D)
+            path[enemies.Length] = ive.transform.position;
+            // Duration is enemies.Length/2 in integer division. With fewer than two enemies it is
+            // 0, and the ball jumps.
+            menuBall.DOPath(path, enemies.Length/2, PathType.CatmullRom, PathMode.Full3D)
                 .SetLoops(-1, LoopType.Yoyo)
                 .SetDelay(0.4f);
         }

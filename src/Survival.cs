@@ -63,13 +63,11 @@ public class Survival : MonoBehaviour {
             else if (enemies[i].currentHealth <= 0)
             {
                 Vector3 enemyPos = enemies[i].transform.position;
-                float distance = 0.1f;
                 // Drops three coins per kill. With k = 1..3, Cos(k*PI) gives x offsets of -10,
                 // +10, -10. 3 / k is integer division (3, 1, 1), so every Sin term is about 0 and
                 // the z offset stays near zero.
                 for (int k = 1; k < 4; k++)
                 {                    
-                    distance += 0.1f;
                     GUIManager.instance.coinsInLevel++;
                     // Random.Range with ints excludes the upper bound, so the y offset is -2, -1,
                     // 0 or 1.
