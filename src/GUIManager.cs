@@ -131,7 +131,6 @@ public class GUIManager : MonoBehaviour
 		gameGUI.setButtonEnabled ("resumeGame", pause);
 		gameGUI.setButtonEnabled ("muteMusic", pause);
 		if (PlayerMove.instance != null) PlayerMove.instance.canControl = !pause;
-		IveLevel.instance.paused = pause;
 	}
 
 	/// <summary>
@@ -252,11 +251,11 @@ public class GUIManager : MonoBehaviour
 			bgRect.x = v;
 			gameGUI.updateStoryDialogRect( "levelStory", bgRect ); 
 		});
-		Rect rAux = new Rect (388, 322, 474, 172);
+		Rect labelRect = new Rect (388, 322, 474, 172);
 		DOVirtual.Float (0, 1, 1.6f, delegate (float v) {
-			rAux.width = 474 * v;
-			rAux.height = 172 * v;
-			gameGUI.updateStoryLabelRect( "levelStory", rAux );
+			labelRect.width = 474 * v;
+			labelRect.height = 172 * v;
+			gameGUI.updateStoryLabelRect( "levelStory", labelRect );
 		});
 	}
 
@@ -351,10 +350,10 @@ public class GUIManager : MonoBehaviour
 			// last; names of skipped levels are enabled too, with no button behind them.
 			for (int i = 1; i < 9; i++) {
 				//animate
-				int ij = i;
+				int lvl = i;
 				DOVirtual.DelayedCall(0.1f * i, delegate() {
-					gameGUI.setButtonEnabled ("level" + ij.ToString (), true);
-					AudioSource.PlayClipAtPoint(click2, Vector3.zero, 0.09f*ij);
+					gameGUI.setButtonEnabled ("level" + lvl.ToString (), true);
+					AudioSource.PlayClipAtPoint(click2, Vector3.zero, 0.09f*lvl);
 				});
 			}
 			gameGUI.createImageButton ("levelStart", 684, 440, 0, 0, Resources.Load<Texture2D> ("GUI/btnPlay"),
@@ -473,7 +472,6 @@ public class GUIManager : MonoBehaviour
 				(PlayerMove.instance != null && PlayerMove.instance.PlayerWantsToPause)
 				|| Input.GetButtonUp("Start") || Input.GetKeyUp(KeyCode.Escape) 
 				|| Moga_Input.GetButtonUp("Start")
-			   || (PlayerMove.instance != null && PlayerMove.instance.PlayerWantsToPause)
 		   ))
 		{
 			PauseGame(!IveLevel.instance.paused);
