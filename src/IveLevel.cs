@@ -147,9 +147,9 @@ public class IveLevel : MonoBehaviour {
 	}
 	void Start() {
 		if(MusicController.instance == null) {
-			GameObject tmpgo = Instantiate(Resources.Load<GameObject>("MusicController")) as GameObject;
-			if(tmpgo){
-				tmpgo.GetComponent<MusicController>().ChangeMusic(string.Empty);
+			GameObject goMusic = Instantiate(Resources.Load<GameObject>("MusicController")) as GameObject;
+			if(goMusic){
+				goMusic.GetComponent<MusicController>().ChangeMusic(string.Empty);
 			}
 		} else {
 			MusicController.instance.ChangeMusic(string.Empty);
